@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts on an empty scene of the stand-in engine, a seeded Random and a
+/// captured log.</summary>
+public abstract class SceneTest : IDisposable
+{
+    protected readonly StringWriter log = new();
+    readonly TextWriter console = Console.Out;
+
+    protected SceneTest()
+    {
+        Host.Clear();
+        UnityEngine.Random.InitState(7);
+        Console.SetOut(log);
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        Host.Clear();
+    }
+
+    protected static GameObject Make(string name, string tag = "Untagged", Vector3 at = default)
+    {
+        var made = new GameObject(name) { tag = tag };
+        made.transform.position = at;
+        return made;
+    }
+}
