@@ -79,9 +79,8 @@ public class Attack : MonoBehaviour
             {
                 c.collider.GetComponent<disturbedTafic>().firstAttack = false;
             }
-            // The int overload of Random.Range excludes the upper bound, so with four clips the
-            // index is 0..2 and the last clip is never picked.
-            int randomaudio = Random.Range(0, carHit.Length - 1);
+            // The int overload of Random.Range excludes the upper bound, so any of the clips can play.
+            int randomaudio = Random.Range(0, carHit.Length);
 
             c.collider.GetComponent<AudioSource>().PlayOneShot(carHit[randomaudio]);
             // car rigidbody
