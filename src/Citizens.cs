@@ -66,14 +66,12 @@ public class Citizens : MonoBehaviour
         switch (activeState)
         {
             case ENEMY_STATE.ATTACK:
-                // ATTACK and CHASE both start AI_Run, whose loop only runs while the state is RUN,
-                // so for these two states it ends at once.
-                StartCoroutine(AI_Run());
+                StartCoroutine(AI_Attack());
 
                 break;
 
             case ENEMY_STATE.CHASE:
-                StartCoroutine(AI_Run());
+                StartCoroutine(AI_Chase());
 
                 break;
 
@@ -120,9 +118,9 @@ public class Citizens : MonoBehaviour
             {
                 ElapsedTime += Time.deltaTime;
                 distance += Time.deltaTime;
-                // Accumulates seconds and compares them with a distance, so the run animation
-                // starts only once elapsed time passes the distance in units.
-                if (Totaldistance < distance)
+                // Accumulates seconds and compares them with a distance: the run animation plays
+                // while elapsed time is below the distance in units.
+                if (Totaldistance > distance)
                 {
                     anim.CrossFade("run");
 
@@ -145,7 +143,7 @@ public class Citizens : MonoBehaviour
                     yield return null;
             }
             // choice to continue patrol or take a rest
-            int choice = UnityEngine.Random.Range(0, 1);
+            int choice = UnityEngine.Random.Range(0, 2);
             if (choice == 0)
             {
                 ChangeState(ENEMY_STATE.REST);
@@ -240,7 +238,7 @@ public class Citizens : MonoBehaviour
             {
                 ElapsedTime += Time.deltaTime;
                 distance += Time.deltaTime;
-                if (Totaldistance < distance)
+                if (Totaldistance > distance)
                 {
                     anim.CrossFade("walk");
 
@@ -270,8 +268,8 @@ public class Citizens : MonoBehaviour
                         yield return null;
                 }
             }
-            // Always 0, so every finished patrol leg ends in REST.
-            int choice = UnityEngine.Random.Range(0, 1);
+            // 0 ends the patrol leg in REST; 1 walks another leg.
+            int choice = UnityEngine.Random.Range(0, 2);
             if (choice == 0)
             {
                 ChangeState(ENEMY_STATE.REST);
@@ -334,8 +332,8 @@ public class Citizens : MonoBehaviour
             }
             Agent.Stop();
             transform.LookAt(playerTransform);
-            // Range(0, 2) gives only 0 or 1, so attack3 is never played.
-            int choice = UnityEngine.Random.Range(0, 2);
+            // Range(0, 3) gives 0, 1 or 2, one for each attack clip.
+            int choice = UnityEngine.Random.Range(0, 3);
             if (choice == 0)
             {
                 anim.CrossFade("attack1");

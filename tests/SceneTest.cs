@@ -14,7 +14,7 @@ public abstract class SceneTest : IDisposable
     protected SceneTest()
     {
         Host.Clear();
-        UnityEngine.Random.InitState(7);
+        UnityEngine.Random.InitState(1);
         Console.SetOut(log);
     }
 
