@@ -24,6 +24,9 @@ public abstract class SceneTest : IDisposable
         Host.Clear();
     }
 
+    /// <summary>How many times the log holds the text.</summary>
+    protected int Logged(string text) => log.ToString().Split(text).Length - 1;
+
     protected static GameObject Make(string name, string tag = "Untagged", Vector3 at = default)
     {
         var made = new GameObject(name) { tag = tag };
