@@ -257,7 +257,7 @@ public class ADManager : MonoBehaviour
     {
         if (PlayerPrefs.GetInt("RemoveAD") == 0)
         {
-            if (HZInterstitialAd.IsAvailable())
+            if (HZIncentivizedAd.IsAvailable())
             {
                 HZIncentivizedAd.Show();
             }
@@ -295,7 +295,7 @@ public class ADManager : MonoBehaviour
                 AppLovin.ShowInterstitial();
                 AppLovin.PreloadInterstitial();
             }
-            else if (HZInterstitialAd.IsAvailable())
+            else if (HZIncentivizedAd.IsAvailable())
             {
                 HZIncentivizedAd.Show();
             }
@@ -319,7 +319,7 @@ public class ADManager : MonoBehaviour
             {
                 Advertisement.Show();
             }
-            else if (HZInterstitialAd.IsAvailable())
+            else if (HZIncentivizedAd.IsAvailable())
             {
                 HZIncentivizedAd.Show();
             }

@@ -14,6 +14,7 @@ public abstract class SceneTest : IDisposable
     protected SceneTest()
     {
         Host.Clear();
+        ADManager.showInterstitial = false;
         UnityEngine.Random.InitState(1);
         Console.SetOut(log);
     }
