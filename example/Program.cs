@@ -1,6 +1,6 @@
 // The engine's part, so that a person can run the game's jobs: builds the objects a scene would
 // hold, runs the stand-in engine's frames, and turns commands read from standard input into the
-// buttons, keys and contacts that Unity would deliver. Each command runs one frame after it.
+// buttons, keys and contacts that Unity would deliver. Each command but show runs one frame after it.
 using System;
 using System.Globalization;
 using System.Linq;

@@ -79,7 +79,7 @@ public class Attack : MonoBehaviour
             {
                 c.collider.GetComponent<disturbedTafic>().firstAttack = false;
             }
-            // The int overload of Random.Range excludes the upper bound, so any of the clips can play.
+            // The int overload of Random.Range excludes its top, so any of the clips can play.
             int randomaudio = Random.Range(0, carHit.Length);
 
             c.collider.GetComponent<AudioSource>().PlayOneShot(carHit[randomaudio]);
