@@ -178,8 +178,7 @@ public class Citizens : MonoBehaviour
             distance = 0;
             timeout = 100;
             ElapsedTime = 0;
-            // This loop never yields, so it ends within the same frame once the summed delta
-            // reaches 100.
+            // Waits a frame at a time until the summed delta reaches 100.
             while (ElapsedTime < timeout)
             {
                 ElapsedTime += Time.deltaTime;
@@ -188,6 +187,7 @@ public class Citizens : MonoBehaviour
                 {
 
                 }
+                yield return null;
             }
             if (choice < 5)
             {
@@ -197,7 +197,7 @@ public class Citizens : MonoBehaviour
             {
                 anim.CrossFade("idle");
             }
-            // Rest lasts five seconds, then patrol resumes through BackToPatrol.
+            // The idle clip plays five seconds, then patrol resumes through BackToPatrol.
             Invoke("BackToPatrol", 5f);
 
             yield break;
@@ -356,6 +356,7 @@ public class Citizens : MonoBehaviour
             // boundary.
             if (distance > chaseDistance + 2f)
             {
+                Agent.Resume();
                 ChangeState(ENEMY_STATE.PATROL);
                 yield break;
             }

@@ -22,12 +22,13 @@ namespace UnityEngine
         internal static bool quit;
         internal static KeyCode? releasedKey;
         internal static int releasedFrame;
-        internal static double time => frame * (double)Time.deltaTime;
+        internal static double time;
+        internal const float step = 0.02f;
 
         /// <summary>Runs the frames of that many seconds; false once the game has quit.</summary>
         public static bool Run(float seconds)
         {
-            for (int n = (int)Math.Round(seconds / Time.deltaTime); n > 0 && !quit; n--) Frame();
+            for (int n = (int)Math.Round(seconds / step); n > 0 && !quit; n--) Frame();
             return !quit;
         }
 
@@ -44,6 +45,8 @@ namespace UnityEngine
             coroutines.Clear();
             destroys.Clear();
             frame = 0;
+            time = 0;
+            Time.timeScale = 1f;
             quit = false;
             releasedKey = null;
             PlayerPrefs.DeleteAll();
@@ -59,6 +62,7 @@ namespace UnityEngine
         static void Frame()
         {
             frame++;
+            time += Time.deltaTime;
             foreach (var b in Live().Where(b => !b.awake))
             {
                 b.awake = true;
@@ -407,8 +411,8 @@ namespace UnityEngine
 
     public static class Time
     {
-        /// <summary>Every frame lasts the same, never 0.</summary>
-        public static float deltaTime => 0.02f;
+        /// <summary>Every frame lasts the same real time; game time runs at timeScale.</summary>
+        public static float deltaTime => Host.step * timeScale;
         public static float timeScale = 1f;
     }
 

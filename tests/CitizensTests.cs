@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
@@ -15,7 +16,7 @@ public class CitizensTests : SceneTest
 
     public CitizensTests() => player = Make("Player", "Player");
 
-    void Citizen(Vector3 at, bool playerfound, float patrolDistance = 25f)
+    void Citizen(Vector3 at, bool playerfound, float patrolDistance = 25f, State state = State.PATROL)
     {
         var citizen = Make("Citizen", "People", at);
         animation = citizen.AddComponent<Animation>();
@@ -26,7 +27,8 @@ public class CitizensTests : SceneTest
         ai.runspeed = 6;
         ai.playerfound = playerfound;
         ai.patrolDistance = patrolDistance;
-        Host.Run(Time.deltaTime);
+        ai.activeState = state;
+        Host.Run(Host.step);
     }
 
     /// <summary>Runs frames for the seconds given, or until the citizen leaves the state held;
@@ -71,6 +73,7 @@ public class CitizensTests : SceneTest
         player.transform.position = new Vector3(-100, 0, 0);
         Host.Run(Time.deltaTime);
         Assert.Equal(State.PATROL, ai.activeState);
+        Assert.False(agent.isStopped);
     }
 
     [Fact]
@@ -81,12 +84,25 @@ public class CitizensTests : SceneTest
         Assert.Equal("walk", animation.playing);
         Assert.True(Run(100f, State.PATROL) > 0, "a finished leg can go on patrolling");
         Assert.Equal(State.REST, ai.activeState);
+        Host.Run(99f);
+        Assert.Equal("walk", animation.playing);
+        Host.Run(1.1f);
         Assert.StartsWith("idle", animation.playing);
-        Host.Run(4.9f);
+        Host.Run(4.8f);
         Assert.Equal(State.REST, ai.activeState);
         Host.Run(0.2f);
         Assert.Equal(State.PATROL, ai.activeState);
         Assert.Equal("walk", animation.playing);
+    }
+
+    [Fact]
+    public void RestBegunWhileTheGameIsPausedWaitsForTimeToRun()
+    {
+        Time.timeScale = 0;
+        Assert.True(Task.Run(() => Citizen(new Vector3(100, 0, 0), false, state: State.REST)).Wait(5000), "the frame ends");
+        Host.Run(1f);
+        Assert.Equal(State.REST, ai.activeState);
+        Assert.Null(animation.playing);
     }
 
     [Fact]
@@ -95,7 +111,7 @@ public class CitizensTests : SceneTest
         Citizen(new Vector3(10, 0, 0), false, 5f);
         Assert.Equal(State.RUN, ai.activeState);
         Assert.Equal("run", animation.playing);
-        int legs = Run(30f);
+        int legs = Run(150f);
         Assert.True(legs > 0, "a finished run can go back to patrol, and on to running");
         Assert.DoesNotContain(State.CHASE, states);
         Assert.DoesNotContain(State.ATTACK, states);
