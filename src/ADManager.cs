@@ -168,7 +168,6 @@ public class ADManager : MonoBehaviour
                 .setTheme(StartAppWrapper.SplashConfig.Theme.BLAZE)
                 .setOrientation(StartAppWrapper.SplashConfig.Orientation.LANDSCAPE)
                 );
-            StartAppWrapper.showSplash();
         }
     }
 

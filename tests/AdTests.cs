@@ -19,7 +19,7 @@ public class AdTests : SceneTest
         Assert.True(Advertisement.IsReady());
         Assert.True(HZInterstitialAd.IsAvailable());
         Assert.True(AppLovin.HasPreloadedInterstitial());
-        Assert.Equal(new[] { "StartApp splash shown (BLAZE, LANDSCAPE)", "StartApp splash shown", "AdMob banner defaultBanner shown at position 2" }, Shown());
+        Assert.Equal(new[] { "StartApp splash shown (BLAZE, LANDSCAPE)", "AdMob banner defaultBanner shown at position 2" }, Shown());
         Assert.Contains("A rewarded video was successfully loaded.", log.ToString());
 
         var second = Make("ADManager").AddComponent<ADManager>();
