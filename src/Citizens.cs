@@ -77,7 +77,7 @@ public class Citizens : MonoBehaviour
 
             case ENEMY_STATE.PATROL:
 
-                StartCoroutine(AI_Petrol());
+                StartCoroutine(AI_Patrol());
                 break;
 
             case ENEMY_STATE.REST:
@@ -209,7 +209,7 @@ public class Citizens : MonoBehaviour
         ChangeState(ENEMY_STATE.PATROL);
     }
 
-    IEnumerator AI_Petrol()
+    IEnumerator AI_Patrol()
     {
 
         while (activeState == ENEMY_STATE.PATROL)
