@@ -106,21 +106,17 @@ public class Citizens : MonoBehaviour
             Agent.SetDestination(hit.position);
             Agent.speed = runspeed;
             float Totaldistance;
-            float distance;
             float timeout;
             float ElapsedTime = 0;
             Totaldistance = Vector3.Distance(thisTransform.position, hit.position);
-            distance = 0;
             // The time budget is the distance divided by 4, so a 20-unit target allows 5 seconds.
             timeout = Vector3.Distance(thisTransform.position, hit.position) / 4;
-            ElapsedTime = 0;
             while (ElapsedTime < timeout)
             {
                 ElapsedTime += Time.deltaTime;
-                distance += Time.deltaTime;
                 // Accumulates seconds and compares them with a distance: the run animation plays
                 // while elapsed time is below the distance in units.
-                if (Totaldistance > distance)
+                if (Totaldistance > ElapsedTime)
                 {
                     anim.CrossFade("run");
 
@@ -170,23 +166,13 @@ public class Citizens : MonoBehaviour
         while (activeState == ENEMY_STATE.REST)
         {
 
-            float Totaldistance;
-            float distance;
             float timeout;
             float ElapsedTime = 0;
-            Totaldistance = 100;
-            distance = 0;
             timeout = 100;
-            ElapsedTime = 0;
             // Waits a frame at a time until the summed delta reaches 100.
             while (ElapsedTime < timeout)
             {
                 ElapsedTime += Time.deltaTime;
-                distance += Time.deltaTime;
-                if (Totaldistance < distance)
-                {
-
-                }
                 yield return null;
             }
             if (choice < 5)
@@ -226,19 +212,15 @@ public class Citizens : MonoBehaviour
             Agent.SetDestination(hit.position);
             Agent.speed = walkspeed;
             float Totaldistance;
-            float distance;
             float timeout;
             float ElapsedTime = 0;
             Totaldistance = Vector3.Distance(thisTransform.position, hit.position);
-            distance = 0;
             // The walk budget is one second per unit of distance.
             timeout = Vector3.Distance(thisTransform.position, hit.position);
-            ElapsedTime = 0;
             while (ElapsedTime < timeout)
             {
                 ElapsedTime += Time.deltaTime;
-                distance += Time.deltaTime;
-                if (Totaldistance > distance)
+                if (Totaldistance > ElapsedTime)
                 {
                     anim.CrossFade("walk");
 
