@@ -10,7 +10,7 @@ public class GameManager : MonoBehaviour
     {
         player = GameObject.FindGameObjectWithTag("Player");
         // The Animator comes from the object tagged Player, which must exist when this starts.
-        m_Animator = m_Animator = player.GetComponent<Animator>();
+        m_Animator = player.GetComponent<Animator>();
 
         ADManager.HideBanner();
 
