@@ -1,4 +1,4 @@
-// The engine's part, so that a person can run the game's jobs: builds the objects a scene would
+// The engine's part, so that a person can play the game: builds the objects a scene would
 // hold, runs the stand-in engine's frames, and turns commands read from standard input into the
 // buttons, keys and contacts that Unity would deliver. Each command but show runs one frame after it.
 using System;
